@@ -114,7 +114,9 @@ namespace UltraFXP_Plugin
 
         public bool IsThisType(string FileName)
         {
-            XmlTextReader rx;
+            XmlTextReader rx=null;
+            bool MFXP=false, Site=false, IsIt=false;
+            int Entry=-1;
 
             try
             {
@@ -122,69 +124,74 @@ namespace UltraFXP_Plugin
                 // With no resolver, no external DTD or entity is fetched while reading.
                 rx.XmlResolver=null;
                 rx.WhitespaceHandling=WhitespaceHandling.None;
-            }
-            catch
-            {
-                return(false);
-            }
 
-            bool MFXP=false, Site=false, IsIt=false;
-
-            // Stops early once a group, a site and a non-blank host have all been seen together.
-            while (rx.Read() && ((!MFXP || !Site || !IsIt)))
-            {
-                if (rx.Name==GROUP)
+                // Stops early once a group, a site and a non-blank host have all been seen
+                // together.
+                while (rx.Read() && ((!MFXP || !Site || !IsIt)))
                 {
-                    // Only a GROUP element with exactly one attribute, NAME, holding one of the
-                    // two entry names, starts the search.
-                    if ((rx.NodeType==XmlNodeType.Element)&&(rx.AttributeCount==1))
+                    if (rx.Name==GROUP)
                     {
-                        rx.MoveToAttribute(0);
-                        if (rx.Name==NAME)
-                            if ((rx.Value==ENTRY_1)||(rx.Value==ENTRY_2))
-                            {
-                                MFXP=true;
-                                Site=false;
-                                IsIt=false;
-                                continue;
-                            }
-                    }
-                    // Closing any GROUP clears all three flags, so a site only counts while its
-                    // group is still open.
-                    if (rx.NodeType==XmlNodeType.EndElement)
-                    {
-                        MFXP=false;
-                        Site=false;
-                        IsIt=false;
-                        continue;
-                    }
-                }
-                if (MFXP)
-                {
-                    if (rx.Name==SITE)
-                    {
-                        if ((rx.NodeType==XmlNodeType.Element)&&(rx.AttributeCount>=1))
+                        // Only a GROUP element with exactly one attribute, NAME, holding one of
+                        // the two entry names, starts the search.
+                        if ((rx.NodeType==XmlNodeType.Element)&&(rx.AttributeCount==1))
                         {
-                            Site=true;
-                            IsIt=false;
-                            continue;
+                            rx.MoveToAttribute(0);
+                            if (rx.Name==NAME)
+                                if ((rx.Value==ENTRY_1)||(rx.Value==ENTRY_2))
+                                {
+                                    // The reader sits on the NAME attribute, one level below
+                                    // the group.
+                                    Entry=rx.Depth-1;
+                                    MFXP=true;
+                                    Site=false;
+                                    IsIt=false;
+                                    continue;
+                                }
                         }
-                        if (rx.NodeType==XmlNodeType.EndElement)
+                        // Closing the entry group clears all three flags, so a site only counts
+                        // while it is still open; a nested group's closing keeps them.
+                        if ((rx.NodeType==XmlNodeType.EndElement)&&(rx.Depth==Entry))
                         {
+                            MFXP=false;
                             Site=false;
                             IsIt=false;
                             continue;
                         }
                     }
+                    if (MFXP)
+                    {
+                        if (rx.Name==SITE)
+                        {
+                            if ((rx.NodeType==XmlNodeType.Element)&&(rx.AttributeCount>=1))
+                            {
+                                Site=true;
+                                IsIt=false;
+                                continue;
+                            }
+                            if (rx.NodeType==XmlNodeType.EndElement)
+                            {
+                                Site=false;
+                                IsIt=false;
+                                continue;
+                            }
+                        }
 
-                    if (Site)
-                        if (rx.Name==HOST)
-                            if (rx.Read() && rx.Value.Trim() != String.Empty)
-                                IsIt=true;
+                        if (Site)
+                            if (rx.Name==HOST)
+                                if (rx.Read() && rx.Value.Trim() != String.Empty)
+                                    IsIt=true;
+                    }
                 }
             }
-
-            rx.Close();
+            catch
+            {
+                return(false);
+            }
+            finally
+            {
+                if (rx!=null)
+                    rx.Close();
+            }
 
             // True only if the loop stopped inside a site whose host was found.
             if (MFXP)
@@ -201,24 +208,25 @@ namespace UltraFXP_Plugin
                 File=new XmlTextReader(FileName);
                 File.XmlResolver=null;
                 File.WhitespaceHandling=WhitespaceHandling.None;
+
+                // Skips to the entry group; if none is found, the reader ends at EOF and false is
+                // returned.
+                while (File.Read())
+                    if (File.Name==GROUP && File.AttributeCount==1)
+                    {
+                        File.MoveToAttribute(0);
+                        if (File.Name==NAME && (File.Value==ENTRY_1 ||File.Value==ENTRY_2))
+                            break;
+                    }
+
+                // Moves past the entry group so that its own name never becomes part of a path.
+                File.Read();
             }
             catch
             {
+                CloseOpenedFile();
                 return(false);
             }
-
-            // Skips to the entry group; if none is found, the reader ends at EOF and false is
-            // returned.
-            while (File.Read())
-                if (File.Name==GROUP && File.AttributeCount==1)
-                {
-                    File.MoveToAttribute(0);
-                    if (File.Name==NAME && (File.Value==ENTRY_1 ||File.Value==ENTRY_2))
-                        break;
-                }
-
-            // Moves past the entry group so that its own name never becomes part of a path.
-            File.Read();
 
             // Paths are relative to the entry group.
             Grp=String.Empty;

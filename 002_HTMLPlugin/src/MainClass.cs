@@ -141,8 +141,7 @@ namespace HTML_Plugin {
 		public bool CreateFile (string FileName) {
 			// Open stream
 			try {
-				// Encoding.ASCII writes any non-ASCII character as '?'.
-				File = new StreamWriter (FileName, false, Encoding.ASCII);
+				File = new StreamWriter (FileName, false, Encoding.GetEncoding ("iso-8859-1"));
 				Arr = new ArrayList ();
 			} catch {
 				return false;
@@ -171,8 +170,8 @@ namespace HTML_Plugin {
 				foreach (Info One in Arr) {
 					Tmp_P = Nav_Arr[0];
 					int Lev = 1;
-					// Lev goes up even for empty or blank segments, so "A\\\\B" puts B at level 3,
-					// not 2.
+					// Lev counts only the segments that become tree nodes, so "A\\\\B" puts B at
+					// level 2, beside the B of "A\\B".
 					foreach (string P in One.Path.Split ('\\')) {
 						if (P.Trim () != "") {
 							New_DP = new DeepPath (P.Trim (), Lev, Tmp_P);
@@ -182,8 +181,8 @@ namespace HTML_Plugin {
 							// again instead of added twice.
 							if ((Ind = Nav_Arr.IndexOf (New_DP)) == -1) Ind = Nav_Arr.Add (New_DP);
 							Tmp_P = Nav_Arr[Ind];
+							Lev++;
 						}
-						Lev++;
 					}
 				}
 				
@@ -378,8 +377,8 @@ namespace HTML_Plugin {
 
 			// Rebuild (...)
 			public string Rebuild () {
-				// Walks up to ROOT, then drops "ROOT" and the leading backslash, so a folder at
-				// level 1 named A rebuilds to "A".
+				// Walks up to ROOT, then drops the top node's name and the leading backslash, so
+				// a folder at level 1 named A rebuilds to "A".
 				string RString = string.Empty;
 				object Tmp = Parent;
 				while (Tmp != null) {
@@ -387,7 +386,7 @@ namespace HTML_Plugin {
 					Tmp = ((DeepPath) Tmp).Parent;
 				}
 				RString += Path;
-				RString = RString.Replace ("ROOT", "");
+				RString = RString.Substring ("ROOT".Length);
 				if (RString.Length > 0 && RString[0] == '\\') return RString.Remove (0, 1);
 				return (RString);
 			}
