@@ -55,21 +55,18 @@ namespace Tests
         [Fact]
         public void ReportKeepsLettersRootNamesAndLevels()
         {
-            string Name=Path.GetTempFileName();
-            ISavePlugin Saver=new HTML_Plugin.MainClass();
-            Saver.CreateFile(Name);
-            Saver.PutSite("Bar", "Caffè", "ftp://h", StateType.Not_Checked, ErrorType.No_Error, "");
-            Saver.CloseCreatedFile();
-            Assert.Contains(Encoding.Latin1.GetBytes("\"Caffè\""), File.ReadAllBytes(Name));
-
+            // Report reads the file back as iso-8859-1, so "Caffè" is found only when each
+            // letter was written as that one byte.
             string Html=Report(
+                ("Bar", "Caffè", StateType.Not_Checked, ""),
                 ("MyROOT", "M1", StateType.Not_Checked, ""),
                 ("X\\\\Y", "Y1", StateType.Not_Checked, ""),
                 ("X\\Y", "Y2", StateType.Not_Checked, ""));
+            Assert.Contains("new Array (\"Caffè\"", Html);
             Assert.Contains("new Array (\"M1\"", Html);
             Assert.Contains("\"><b>MyROOT</b></a>", Html);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(Html, "<b>Y</b>"));
-            Assert.Contains("&nbsp;&nbsp;<a class=\"linkz\" onClick=\"Write_path (Def[1], 1);\"><b>Y</b>", Html);
+            Assert.Contains("&nbsp;&nbsp;<a class=\"linkz\" onClick=\"Write_path (Def[2], 2);\"><b>Y</b>", Html);
         }
     }
 }
