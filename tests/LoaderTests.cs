@@ -11,8 +11,8 @@ namespace Tests
             "<FTPRUSH><GROUP NAME=\"Other\"><SITE NAME=\"Skipped\"><HOST>x</HOST></SITE></GROUP>"+
             "<GROUP NAME=\"MultiFxpSites\">"+
             "<SITE NAME=\"Top\"><HOST> top.example </HOST></SITE>"+
-            "<GROUP NAME=\"Work\"><GROUP NAME=\"Sub\">"+
-            "<SITE NAME=\"Deep\"><HOST>deep.example</HOST><PORT>2121</PORT><USER>u</USER><PASS>p</PASS></SITE>"+
+            "<GROUP NAME=\"Work\"><GROUP NAME=\"Empty\"/><GROUP NAME=\"Sub\">"+
+            "<SITE NAME=\"Deep\"><HOST>deep.example</HOST><PORT>2121</PORT><USER>u@x</USER><PASS>p:/w</PASS></SITE>"+
             "</GROUP><SITE NAME=\"Back\"><HOST>back.example</HOST></SITE></GROUP>"+
             "<GROUP NAME=\"A\\B\"><SITE NAME=\"Slash\"><HOST>s.example</HOST><USER>v</USER><PASS>q</PASS></SITE></GROUP>"+
             "</GROUP></FTPRUSH>";
@@ -66,7 +66,7 @@ namespace Tests
             Assert.True(Loader.CloseOpenedFile());
             Assert.Equal(new[] {
                 "|Top|ftp://top.example",
-                "Work\\Sub|Deep|ftp://u:p@deep.example:2121",
+                "Work\\Sub|Deep|ftp://u%40x:p%3A%2Fw@deep.example:2121",
                 "Work|Back|ftp://back.example",
                 "A-B|Slash|ftp://v:q@s.example" }, Sites);
         }

@@ -64,6 +64,7 @@ namespace Tests
                 ("X\\Y", "Y2", StateType.Not_Checked, ""));
             Assert.Contains("new Array (\"Caffè\"", Html);
             Assert.Contains("new Array (\"M1\"", Html);
+            Assert.Contains("new Array (\"Y1\"", Html);
             Assert.Contains("\"><b>MyROOT</b></a>", Html);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(Html, "<b>Y</b>"));
             Assert.Contains("&nbsp;&nbsp;<a class=\"linkz\" onClick=\"Write_path (Def[2], 2);\"><b>Y</b>", Html);

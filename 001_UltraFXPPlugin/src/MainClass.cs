@@ -203,6 +203,8 @@ namespace UltraFXP_Plugin
 
         public bool OpenFile(string FileName)
         {
+            // A reader left open by an earlier OpenFile is closed first.
+            CloseOpenedFile();
             try
             {
                 File=new XmlTextReader(FileName);
@@ -234,7 +236,10 @@ namespace UltraFXP_Plugin
             if (!File.EOF)
                 return(true);
             else
+            {
+                CloseOpenedFile();
                 return(false);
+            }
         }
 
         public bool CloseOpenedFile()
@@ -263,8 +268,9 @@ namespace UltraFXP_Plugin
                 if (File.NodeType==XmlNodeType.Element)
                 {
                     // After a match the reader sits on the NAME attribute, so File.Name is "NAME"
-                    // and the later tests in this pass do not fire.
-                    if (File.Name==GROUP && File.AttributeCount>=1 && File.MoveToAttribute(NAME))
+                    // and the later tests in this pass do not fire. An empty <GROUP/> has no end
+                    // element to drop its name again, so it is not added.
+                    if (File.Name==GROUP && !File.IsEmptyElement && File.AttributeCount>=1 && File.MoveToAttribute(NAME))
                         AddGroup(File.Value);
 
                     if (File.Name==SITE && File.AttributeCount>=1 && File.MoveToAttribute(NAME))
@@ -318,7 +324,7 @@ namespace UltraFXP_Plugin
             {
                 Name=the_Name;
                 Path=the_Grp;
-                URL="ftp://"+((the_User!=null)?the_User+":"+the_Passwd+"@":"")+the_Host+((the_Port!=null)?":"+the_Port:"");
+                URL="ftp://"+((the_User!=null)?Uri.EscapeDataString(the_User)+":"+Uri.EscapeDataString(the_Passwd??"")+"@":"")+the_Host+((the_Port!=null)?":"+the_Port:"");
             }
             return(Found);
         }

@@ -103,7 +103,11 @@ namespace HTML_Plugin {
 			Arr = null;
 		}
 		~MainClass() {
-			CloseCreatedFile ();
+			// An error here would end the process from the finalizer thread.
+			try {
+				CloseCreatedFile ();
+			} catch {
+			}
 		}
 		public string Title {
 			get {
@@ -330,7 +334,9 @@ namespace HTML_Plugin {
 
 			// Costruttore
 			public Info (string Path, string Name, string Link, string State, string Error, string EText, string Color) {
-				this.Path  = (Path != null) ? Path : "";
+				// Stored as the tree rebuilds it, with trimmed segments and no blank ones, so
+				// that "A\\\\B " is found under the folder B of A.
+				this.Path  = (Path != null) ? string.Join ("\\", Path.Split ('\\', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)) : "";
 				this.Name  = Name;
 				this.Link  = Link;
 				this.State = State;
