@@ -282,7 +282,6 @@ namespace HTML_Plugin {
 		/// </summary>
 		public bool PutSite (string Path, string Name, string URL, StateType State, ErrorType Error, string Error_Text) {
 			string    Col;
-			Info      rInfo;
 
 			// Controllo la tipologia di stato
 			switch (State) {
@@ -295,8 +294,7 @@ namespace HTML_Plugin {
 			}
 				
 			// Salvo l'informazione in un Array
-			rInfo = new Info (Path, Name, URL, State.ToString(), Error.ToString(), HtmlText (Error_Text).Replace ("\r\n", "<br>"), Col);
-			Arr.Add (rInfo);
+			Arr.Add (new Info (Path, Name, URL, State.ToString(), Error.ToString(), HtmlText (Error_Text).Replace ("\r\n", "<br>"), Col));
 			return (true);
 		}
 

@@ -127,7 +127,7 @@ namespace UltraFXP_Plugin
 
                 // Stops early once a group, a site and a non-blank host have all been seen
                 // together.
-                while (rx.Read() && ((!MFXP || !Site || !IsIt)))
+                while (rx.Read() && (!MFXP || !Site || !IsIt))
                 {
                     if (rx.Name==GROUP)
                     {
